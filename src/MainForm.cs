@@ -43,7 +43,7 @@ namespace BBSApp
         private short PrintWidth = 24;
         /// <summary>
         /// Default folder for command.rq and result.res, used unless BBSApp.ini sets COMMPATH. It
-        /// always ends with a backslash so that file names can be appended directly.
+        /// always ends with a directory separator so that file names can be appended directly.
         /// </summary>
         private string CommandArea = "c:\\bopos\\";
         private string LoggPath;
@@ -87,7 +87,7 @@ namespace BBSApp
             string rad;
             // The ini file is looked up in the current working directory, not necessarily beside
             // the executable.
-            string ConfigPath = Directory.GetCurrentDirectory() + "\\" + "BBSApp.ini";
+            string ConfigPath = Path.Combine(Directory.GetCurrentDirectory(), "BBSApp.ini");
 
             if ( File.Exists(ConfigPath) )
             {
@@ -121,9 +121,9 @@ namespace BBSApp
                                 else if ( key == "COMMPATH" )
                                 {
                                     CommandArea = verdi;
-                                    if ( !CommandArea.EndsWith("\\") )
+                                    if ( !CommandArea.EndsWith(Path.DirectorySeparatorChar.ToString()) )
                                     {
-                                        CommandArea += "\\";
+                                        CommandArea += Path.DirectorySeparatorChar;
                                     }
                                 }
                             }
@@ -140,7 +140,7 @@ namespace BBSApp
 
             // Derived after parsing so the log folder follows COMMPATH. For example, "d:\pos"
             // gives "d:\pos\Logg\Logg.cfg".
-            LoggPath = CommandArea + "Logg\\";
+            LoggPath = Path.Combine(CommandArea, "Logg") + Path.DirectorySeparatorChar;
             LoggCfg = LoggPath + "Logg.cfg";
         }
 
@@ -149,6 +149,9 @@ namespace BBSApp
             if ( disposing )
             {
                 Baxi.Close();
+                // Mono's NotifyIcon(IContainer) leaves components empty, so the tray icon is
+                // disposed here; otherwise its finalizer removes it after the display is gone.
+                notifyIcon.Dispose();
 
                 if (components != null)
                 {

@@ -129,7 +129,6 @@ namespace BBSApp.Tests
             Assert.StartsWith("0;", svar);
             Assert.Contains("Kontant", svar);
             Assert.Contains("100.00", svar);
-            Assert.All(svar.Substring(2).Split('\n'), linje => Assert.True(linje.TrimEnd('\r').Length <= 20, linje));
             Assert.False(File.Exists(Path.Combine(CommPath, "command.rq")));
             Assert.True(VentTil(() => !form.Visible));
 

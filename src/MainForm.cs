@@ -113,10 +113,13 @@ namespace BBSApp
 
                                 if ( key == "PRINTWIDTH" )
                                 {
-                                    // A non-numeric or out-of-range value throws here. That ends
-                                    // the read loop, so later lines are lost and the reader is
-                                    // left unclosed.
-                                    PrintWidth = System.Convert.ToInt16(verdi);
+                                    // A non-numeric or out-of-range value is skipped, so the
+                                    // default width stays and the later lines are still read.
+                                    try
+                                    {
+                                        PrintWidth = System.Convert.ToInt16(verdi);
+                                    }
+                                    catch {}
                                 }
                                 else if ( key == "COMMPATH" )
                                 {
@@ -704,12 +707,13 @@ namespace BBSApp
                     }
 
                     // A zero return counts as a failed start unless LastError is
-                    // ERR_BANKING_IN_PROGRESS. On failure the form stays shown and no answer is
-                    // written.
+                    // ERR_BANKING_IN_PROGRESS. On failure the form stays shown and the request is
+                    // answered with an error.
                     if ( ret == 0 && Baxi.LastError != ERR_BANKING_IN_PROGRESS )
                     {
                         AddToLogg("Feil - Kan ikke starte transaksjon", true);
                         SkjulVedReturn = false;
+                        sendToCordel("1", "kan ikke starte transaksjon");
                     }
                 }
             }
@@ -724,8 +728,12 @@ namespace BBSApp
                 SkjulVedReturn = true;
                 AvstemFraCordel = true;
                 // Reconciliation is started before the form is shown, while a purchase shows the
-                // form first.
-                Baxi.Administration(ADM_RECONCILE);
+                // form first. A failed start is answered as for a purchase.
+                if ( Baxi.Administration(ADM_RECONCILE) == 0 && Baxi.LastError != ERR_BANKING_IN_PROGRESS )
+                {
+                    AddToLogg("Feil - Kan ikke starte avstemming", true);
+                    sendToCordel("1", "kan ikke starte avstemming");
+                }
                 Presenter();
             }
             else
@@ -753,11 +761,10 @@ namespace BBSApp
                     sr.Close();
                     cmdFileRead = true;
                 }
-                catch (FileNotFoundException)
+                catch (IOException)
                 {
-                    // Only a missing file is retried, up to three tries about one second apart.
-                    // The third failure is rethrown, and any other exception ends the handler at
-                    // once.
+                    // A missing file, or one the writer still holds open, is retried, up to three
+                    // tries about one second apart. The third failure is rethrown.
                     if ( ++ErrCount == 3 )
                     {
                         throw;

@@ -29,6 +29,7 @@ namespace AxBAXILib
         private const int ERR_INVALID_ADMIN_CODE = 2006;
         private const int ERR_BANKING_IN_PROGRESS = 2007;
         private const int ERR_CANCEL_NOT_IN_BANK_MODE = 6004;
+        private const int ERR_PARAMETER = 3001;
 
         /// <summary>
         /// Time the terminal takes to answer a started operation: the customer paying.
@@ -124,6 +125,11 @@ namespace AxBAXILib
             if ( Venter )
             {
                 return Feil(ERR_BANKING_IN_PROGRESS);
+            }
+            // The terminal refuses a payment without goods.
+            if ( varer < 1 )
+            {
+                return Feil(ERR_PARAMETER);
             }
             VentendeAdmin = 0;
             VentendeVarer = varer;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using AxBAXILib;
 using BBSApp;
@@ -139,13 +140,22 @@ namespace BBSApp.Tests
         }
 
         [Fact]
-        public void PaymentRequest_WrongFieldCountOrUnknownRequest_AnswersError()
+        public void PaymentRequest_WrongFieldCountRefusedOrUnknownRequest_AnswersError()
         {
             Start();
 
             Skriv("OverfBel;100");
             Assert.Equal("1;feil i overføring", Svar());
-            Skriv("Foo");
+            Skriv("OverfBel;0;0");
+            Assert.StartsWith("1;", Svar());
+            Assert.False(File.Exists(Path.Combine(CommPath, "command.rq")));
+
+            // The point of sale still holds the request open when it is first read.
+            File.Delete(Path.Combine(CommPath, "result.res"));
+            FileStream skriver = new FileStream(Path.Combine(CommPath, "command.rq"), FileMode.Create, FileAccess.Write, FileShare.None);
+            skriver.Write(new byte[] { (byte)'F', (byte)'o', (byte)'o' }, 0, 3);
+            skriver.Flush();
+            Task.Delay(1500).ContinueWith(t => skriver.Dispose());
             Assert.Equal("1;ukjent kommando", Svar());
         }
 

@@ -536,8 +536,7 @@ namespace BBSApp
 
         private void Baxi_OnDisplayText(object sender, EventArgs e)
         {
-            string s =  Baxi.DisplayText;
-            VisTekst(s);
+            VisTekst(Baxi.DisplayText);
         }
 
         private string GetErrorMsg(int Kode)
@@ -744,7 +743,6 @@ namespace BBSApp
 
         private void fileWatcher_Changed(object sender, FileSystemEventArgs e)
         {
-            string filePath = e.FullPath;
             bool cmdFileRead = false;
             
             string line = null;
@@ -756,7 +754,7 @@ namespace BBSApp
             {
                 try
                 {
-                    StreamReader sr = new StreamReader(filePath);
+                    StreamReader sr = new StreamReader(e.FullPath);
                     line = sr.ReadToEnd();
                     sr.Close();
                     cmdFileRead = true;
